@@ -46,7 +46,7 @@ public class Part
 
 public class PartModule
 {
-    public enum StartState { None, Flying }
+    public enum StartState { Flying }
 
     public Part part;
     public Vessel vessel => part.vessel;
